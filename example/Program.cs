@@ -7,6 +7,7 @@ public static class Program
 {
     public const float Frame = 0.05f;
     public static UISpinButton SpinButton;
+    const string Usage = "commands: spin, stop, wait S, auto on|off, lines N, bet X, close";
 
     public static UISlotController BuildScene()
     {
@@ -47,7 +48,7 @@ public static class Program
         UISlotController controller = BuildScene();
         UISlotController.OnWinEvent += info => Console.WriteLine("won " + info.coins + " coins");
         Run(Frame);
-        Console.WriteLine("commands: spin, stop, wait S, auto on|off, lines N, bet X, close");
+        Console.WriteLine(Usage);
 
         string line;
         while ((line = Console.ReadLine()) != null)
@@ -87,7 +88,7 @@ public static class Program
                     WindowManager.close_window();
                     break;
                 default:
-                    Console.WriteLine("commands: spin, stop, wait S, auto on|off, lines N, bet X, close");
+                    Console.WriteLine(Usage);
                     continue;
             }
             PrintState(controller);

@@ -25,7 +25,6 @@ public class SlotModel
     public int bigwin = 10;
     public int megawin = 25;
 
-    Dictionary<EExtraMarkType, ReplaceInfo> replace_info_original = Chances(4, 2, 3);
     public Dictionary<EExtraMarkType, ReplaceInfo> replace_info;
     public Dictionary<EExtraMarkType, ReplaceInfo> replace_info_low = Chances(6, 3, 4);
     public Dictionary<EExtraMarkType, ReplaceInfo> replace_info_medium = Chances(8, 4, 6);
@@ -95,9 +94,7 @@ public class SlotModel
     }
     public void changeExtraOriginal()
     {
-        replace_info = new Dictionary<EExtraMarkType, ReplaceInfo>();
-        foreach (EExtraMarkType type in replace_info_original.Keys)
-            CopyChance(replace_info, replace_info_original, type);
+        replace_info = Chances(4, 2, 3);
     }
 
     public void InitAtlases(Action done)

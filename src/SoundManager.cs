@@ -25,6 +25,6 @@ public static class SoundManager
     public static void PlayLongFX(string name, float volume, float pitch)
     {
         if (enable_sound)
-            Debug.Log("sound: " + name + " (volume " + volume + ", pitch " + pitch + ")");
+            Debug.Log("sound: " + name);
     }
 }

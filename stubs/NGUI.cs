@@ -17,10 +17,7 @@ public class UIWidget : MonoBehaviour
     protected virtual void Awake()
     {
     }
-    void Start()
-    {
-        OnStart();
-    }
+    void Start() { OnStart(); }
     protected virtual void OnStart()
     {
     }
@@ -37,29 +34,20 @@ public class UISprite : UIWidget
     public string spriteName;
 }
 
-public class UILabel : UIWidget
-{
-    public string text;
-}
+public class UILabel : UIWidget { public string text; }
 
 public class UIAtlas
 {
     public List<string> spriteList = new List<string>();
 
-    public List<string> GetListOfSprites()
-    {
-        return spriteList;
-    }
+    public List<string> GetListOfSprites() { return spriteList; }
 }
 
 public class UIPanel : MonoBehaviour
 {
     public Rect clipRect;
 
-    public void SetRect(float x, float y, float width, float height)
-    {
-        clipRect = new Rect(x, y, width, height);
-    }
+    public void SetRect(float x, float y, float width, float height) { clipRect = new Rect(x, y, width, height); }
 }
 
 public class UISpriteAnimation : MonoBehaviour
@@ -69,10 +57,7 @@ public class UISpriteAnimation : MonoBehaviour
     public int framesPerSecond = 30;
     float m_time;
 
-    public void ResetToBeginning()
-    {
-        m_time = 0;
-    }
+    public void ResetToBeginning() { m_time = 0; }
 
     void Update()
     {
@@ -128,10 +113,7 @@ public class TweenAlpha : UITweener
         return tween;
     }
 
-    protected override void OnUpdate(float factor)
-    {
-        GetComponent<UIWidget>().alpha = m_from + (m_to - m_from) * factor;
-    }
+    protected override void OnUpdate(float factor) { GetComponent<UIWidget>().alpha = m_from + (m_to - m_from) * factor; }
 }
 
 public class TweenPosition : UITweener
@@ -146,10 +128,7 @@ public class TweenPosition : UITweener
         return tween;
     }
 
-    protected override void OnUpdate(float factor)
-    {
-        transform.localPosition = m_from + (m_to - m_from) * factor;
-    }
+    protected override void OnUpdate(float factor) { transform.localPosition = m_from + (m_to - m_from) * factor; }
 }
 
 public class TweenScale : UITweener
@@ -164,8 +143,5 @@ public class TweenScale : UITweener
         return tween;
     }
 
-    protected override void OnUpdate(float factor)
-    {
-        transform.localScale = m_from + (m_to - m_from) * factor;
-    }
+    protected override void OnUpdate(float factor) { transform.localScale = m_from + (m_to - m_from) * factor; }
 }

@@ -92,8 +92,7 @@ public class SlotTests : IDisposable
 
     static void Near(Vector3 expected, Vector3 actual)
     {
-        Assert.Equal(expected.x, actual.x, 2);
-        Assert.Equal(expected.y, actual.y, 2);
+        Assert.Equal(new[] { expected.x, expected.y }, new[] { actual.x, actual.y }, (a, b) => Math.Abs(a - b) < 0.01f);
     }
 
     [Theory]
@@ -342,5 +341,90 @@ public class SlotTests : IDisposable
         WindowManager.close_window();
         Assert.Equal(EGameWindow.wnd_rate_us, WindowManager.current_window);
         Player.onLinesCountUpdated -= onLines;
+    }
+
+    [Fact]
+    public void AutoSpinSpinsAgainAfterALossAWinAndTheClosedWindows()
+    {
+        Force(0, 0, 0);
+        World.player.set_last_bet(0);
+        UISpinButton.AutoMode = true;
+        Click();
+        Program.Run(2.1f);
+        Assert.Equal(1, spins);
+        Force(0, 0, 100);
+        World.player.set_last_bet(1);
+        Program.Run(0.8f);
+        Assert.Equal(2, spins);
+        Program.Run(2.1f);
+        Force(100, 0, 0);
+        Program.Run(1.1f);
+        Assert.Equal(3, spins);
+
+        // all the won lines at once, and the next spin waits for the mega win's window
+        Program.Run(4.1f);
+        Transform lines = controller.m_lines_manager.transform;
+        Assert.Equal(5, lines.children.FindAll(t => t.GetComponent<TweenAlpha>().enabled).Count);
+        Program.Run(1.5f);
+        Assert.Equal(3, spins);
+        WindowManager.close_window();
+        Assert.Equal(4, spins);
+    }
+
+    [Fact]
+    public void ExtraAnimationsRunOnTheSpritesOfAMarkType()
+    {
+        UIBarabanSprite sprite = controller.barabans[1].GetSpritesResult()[1];
+        sprite.markInfo = controller.GetMarkInfoById(9);
+        Assert.Contains(sprite, controller.GetSpritesByType(EExtraMarkType.wild));
+        Assert.All(controller.GetSpritesByType(EExtraMarkType.wild), s => Assert.Equal(EExtraMarkType.wild, s.markInfo.markType));
+
+        sprite.AnimateExtra(EExtraMarkType.wild, 2);
+        sprite.AnimateExtra(EExtraMarkType.wild, 1);
+        Program.Run(2.5f);
+        Assert.Equal("mark_wild_x10", sprite.spriteName);
+        sprite.AnimateExtra(EExtraMarkType.scatter);
+        Program.Run(0.25f);
+        Assert.Equal(0.5f, sprite.alpha, 2);
+        Assert.Null(sprite.GetComponent<TweenMark>());
+        sprite.StopAnimateExtra();
+        Assert.Equal("mark_wild", sprite.spriteName);
+    }
+
+    [Fact]
+    public void LinesCountShowsThatManyLinesFadingOut()
+    {
+        World.player.set_last_bet_lines(3);
+        Transform lines = controller.m_lines_manager.transform;
+        Assert.Equal(new[] { "line_1", "line_2", "line_3" }, Names(lines));
+        Program.Run(0.5f);
+        Assert.All(lines.children, t => Assert.Equal(0.5f, t.GetComponent<UISprite>().alpha, 2));
+        Program.Run(0.5f);
+        Assert.All(lines.children, t => Assert.Equal(0f, t.GetComponent<UISprite>().alpha, 2));
+    }
+
+    [Fact]
+    public void WonLinesShowOneAfterAnotherUntilTheBetChanges()
+    {
+        Force(100, 0, 0);
+        Click();
+        Program.Run(4.1f);
+        Assert.NotNull(controller.barabans[0].GetSpritesResult()[1].GetComponent<TweenMark>());
+        Assert.Null(controller.barabans[0].GetSpritesResult()[0].GetComponent<TweenMark>());
+
+        List<string> shown = new List<string>();
+        for (int frame = 0; frame < 110; frame++, Program.Run(Program.Frame))
+            if (shown.Count == 0 || shown[shown.Count - 1] != ShownLine())
+                shown.Add(ShownLine());
+        Assert.Equal(new[] { "line_1", "line_2", "line_3", "line_4", "line_5", "line_1" }, shown);
+        World.player.set_last_bet(2);
+        Program.Run(1.1f);
+        Assert.Null(ShownLine());
+    }
+
+    string ShownLine()
+    {
+        Transform line = controller.m_lines_manager.transform.children.Find(t => t.GetComponent<TweenAlpha>().enabled);
+        return line == null ? null : line.gameObject.name;
     }
 }
