@@ -10,7 +10,8 @@ public static class SoundManager
 
     public static void PlayFX(string name, bool loop = false)
     {
-        if (!enable_sound)
+        // a looping clip already on the channel goes on
+        if (!enable_sound || loop && m_fx == name)
             return;
         m_fx = name;
         Debug.Log("sound: " + name + (loop ? " (loop)" : ""));
