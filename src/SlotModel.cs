@@ -75,22 +75,22 @@ public class SlotModel
             { EExtraMarkType.scatter, new ReplaceInfo { chance = scatter } } };
     }
 
-    static void CopyChance(Dictionary<EExtraMarkType, ReplaceInfo> to, Dictionary<EExtraMarkType, ReplaceInfo> from, EExtraMarkType type)
+    void CopyChance(Dictionary<EExtraMarkType, ReplaceInfo> from, EExtraMarkType type)
     {
-        to[type] = new ReplaceInfo { chance = from[type].chance };
+        replace_info[type] = new ReplaceInfo { chance = from[type].chance };
     }
 
     public void changeExtraLow(EExtraMarkType type)
     {
-        CopyChance(replace_info, replace_info_low, type);
+        CopyChance(replace_info_low, type);
     }
     public void changeExtraMedium(EExtraMarkType type)
     {
-        CopyChance(replace_info, replace_info_medium, type);
+        CopyChance(replace_info_medium, type);
     }
     public void changeExtraHigh(EExtraMarkType type)
     {
-        CopyChance(replace_info, replace_info_high, type);
+        CopyChance(replace_info_high, type);
     }
     public void changeExtraOriginal()
     {
