@@ -5,7 +5,7 @@ public class UIBaraban : MonoBehaviour
 {
     public delegate void Event(UIBaraban baraban);
 
-    public static event Event OnBarababanStop = null;
+    public static event Event OnBarabanStop = null;
 
     public int id;
     public ERotateDirection rotateDirection;
@@ -68,8 +68,8 @@ public class UIBaraban : MonoBehaviour
         for (int row = 0; row < sprite_count; row++)
             m_sprites[sprite_count - row].markInfo = m_result[row];
 
-        if (OnBarababanStop != null)
-            OnBarababanStop(this);
+        if (OnBarabanStop != null)
+            OnBarabanStop(this);
     }
 
     // The visible sprites, the first row from the start side first.

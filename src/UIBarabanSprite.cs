@@ -30,7 +30,7 @@ public class UIBarabanSprite : UISprite {
     {
         UISlotController.OnSpinEvent += ResetAnimation;
         UISlotController.OnSpinEvent += OnStartSpin;
-        UIBaraban.OnBarababanStop += OnBarababanStop;
+        UIBaraban.OnBarabanStop += OnBarabanStop;
     }
 
     protected override void OnStart()
@@ -159,7 +159,7 @@ public class UIBarabanSprite : UISprite {
         yield return new WaitForSeconds(0.1f);
         spriteName = m_markInfo.animationInfo.sprite;
     }
-    private void OnBarababanStop(UIBaraban baraban)
+    private void OnBarabanStop(UIBaraban baraban)
     {
         if (GetComponentInParent<UIBaraban>().Equals(baraban))
         {
@@ -200,7 +200,7 @@ public class UIBarabanSprite : UISprite {
         UISlotController.AnimateBonusEvent -= AnimateBonus;
         UISlotController.AnimateScatterEvent -= AnimateScatter;
         UISlotController.OnSpinEvent -= ResetAnimation;
-        UIBaraban.OnBarababanStop -= OnBarababanStop;
+        UIBaraban.OnBarabanStop -= OnBarabanStop;
         UISlotController.OnSpinEvent -= OnStartSpin;
     }
 }

@@ -63,7 +63,7 @@ public class UISlotController : MonoBehaviour
         m_lines_manager.Init(m_slot, this);
 
         Player.onLinesCountUpdated += OnLinesCountChanged;
-        UIBaraban.OnBarababanStop += OnBarababanStop;
+        UIBaraban.OnBarabanStop += OnBarabanStop;
     }
 
     // Update is called once per frame
@@ -174,7 +174,7 @@ public class UISlotController : MonoBehaviour
             OnCanStopEvent();
     }
 
-    void OnBarababanStop(UIBaraban baraban)
+    void OnBarabanStop(UIBaraban baraban)
     {
         if (baraban.id == barabans.Length - 1)
             OnAllBarabansStop();
@@ -532,7 +532,7 @@ public class UISlotController : MonoBehaviour
     void OnDestroy()
     {
         isPlaying = false;
-        UIBaraban.OnBarababanStop -= OnBarababanStop;
+        UIBaraban.OnBarabanStop -= OnBarabanStop;
         Player.onLinesCountUpdated -= OnLinesCountChanged;
     }
 }

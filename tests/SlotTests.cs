@@ -148,7 +148,7 @@ public class SlotTests : IDisposable
         UISlotController.Event onCanStop = () => can_stop++;
         UIBaraban.Event onStop = b => stopped.Add(b.id);
         UISlotController.OnCanStopEvent += onCanStop;
-        UIBaraban.OnBarababanStop += onStop;
+        UIBaraban.OnBarabanStop += onStop;
         Force(0, 0, 0);
 
         Click();
@@ -172,7 +172,7 @@ public class SlotTests : IDisposable
         AssertReelsShowTheResult();
 
         UISlotController.OnCanStopEvent -= onCanStop;
-        UIBaraban.OnBarababanStop -= onStop;
+        UIBaraban.OnBarabanStop -= onStop;
     }
 
     [Fact]
