@@ -71,28 +71,28 @@ public class UISlotController : MonoBehaviour
     {
     }
 
-    public int GetAnyColor1Ration() {
+    public int GetAnyColor1Ratio() {
         return m_slot.anycolor1;
     }
-    public int GetAnyColor2Ration()
+    public int GetAnyColor2Ratio()
     {
         return m_slot.anycolor2;
     }
-    public int GetAnyColor3Ration()
+    public int GetAnyColor3Ratio()
     {
         return m_slot.anycolor3;
     }
 
-    public int GetAnyBarRation()
+    public int GetAnyBarRatio()
     {
         return m_slot.anybar;
     }
-    public int GetAnySevenRation()
+    public int GetAnySevenRatio()
     {
         return m_slot.anyseven;
     }
 
-    public int GetArrangedColorRation(EExtraMarkGroup group)
+    public int GetArrangedColorRatio(EExtraMarkGroup group)
     {
         switch (group)
         {

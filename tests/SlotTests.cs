@@ -131,10 +131,10 @@ public class SlotTests : IDisposable
     [Fact]
     public void PaytableQueriesAnswerTheModel()
     {
-        Assert.Equal(new[] { 3, 2, 1, 10, 30 }, new[] { controller.GetAnyColor1Ration(), controller.GetAnyColor2Ration(),
-            controller.GetAnyColor3Ration(), controller.GetAnyBarRation(), controller.GetAnySevenRation() });
-        Assert.Equal(new[] { 10, 30, 50 }, new[] { controller.GetArrangedColorRation(EExtraMarkGroup.fruit),
-            controller.GetArrangedColorRation(EExtraMarkGroup.bar), controller.GetArrangedColorRation(EExtraMarkGroup.seven) });
+        Assert.Equal(new[] { 3, 2, 1, 10, 30 }, new[] { controller.GetAnyColor1Ratio(), controller.GetAnyColor2Ratio(),
+            controller.GetAnyColor3Ratio(), controller.GetAnyBarRatio(), controller.GetAnySevenRatio() });
+        Assert.Equal(new[] { 10, 30, 50 }, new[] { controller.GetArrangedColorRatio(EExtraMarkGroup.fruit),
+            controller.GetArrangedColorRatio(EExtraMarkGroup.bar), controller.GetArrangedColorRatio(EExtraMarkGroup.seven) });
         MarkInfo seven = controller.GetMarkInfoById(6);
         Assert.Equal("mark_seven_red", seven.spriteName);
         Assert.Equal(100, seven.pay);
