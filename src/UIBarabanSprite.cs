@@ -12,12 +12,12 @@ public class UIBarabanSprite : UISprite {
             ResetAnimation();
             if (m_markInfo.markType == EExtraMarkType.bonus)
             {
-                UISlotController.AnimateBonusEvent += new UISlotController.Event(AnimateBonus);
+                UISlotController.AnimateBonusEvent += AnimateBonus;
 
             }
             if (m_markInfo.markType == EExtraMarkType.scatter)
             {
-                UISlotController.AnimateScatterEvent += new UISlotController.Event(AnimateScatter);
+                UISlotController.AnimateScatterEvent += AnimateScatter;
             }
         }
     }

@@ -115,7 +115,7 @@ public class UIBarabanTools {
         GameObject go = new GameObject("Baraban" + bi.id);
         go.transform.parent = parent.transform;
         go.transform.localScale = Vector3.one;
-        go.transform.localPosition = (Vector3)bi.pos;
+        go.transform.localPosition = bi.pos;
 
         UIBaraban new_b = go.AddComponent<UIBaraban>();
         new_b.id = bi.id;

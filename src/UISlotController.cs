@@ -450,7 +450,7 @@ public class UISlotController : MonoBehaviour
                 {
                     TweenAlpha t = TweenAlpha.Begin(feedbackLabel.gameObject, 0.5f, 0);
                     TweenPosition.Begin(feedbackLabel.gameObject, 0.5f, feedbackLabel.transform.localPosition + new Vector3(0, 90));
-                    TweenScale.Begin(feedbackLabel.gameObject, 0.5f, new Vector3(1, 1, 1)); 
+                    TweenScale.Begin(feedbackLabel.gameObject, 0.5f, Vector3.one);
                     t.eventReceiver = gameObject;
                     t.callWhenFinished = "handleFeedback";
                 }
